@@ -258,7 +258,7 @@ namespace Belverex.SearchIndexExaminerWizard
 			// 
 			// errorPictureBox
 			// 
-			errorPictureBox.Image = Resources.stop_48;
+			errorPictureBox.Image = Properties.Resources.stop_48;
 			resources.ApplyResources(errorPictureBox, "errorPictureBox");
 			errorPictureBox.Name = "errorPictureBox";
 			errorPictureBox.TabStop = false;
