@@ -55,10 +55,14 @@ namespace Belverex.SearchIndexExaminerWizard
             this.wizardPane.setContent(this.controller.getCurrentStep());
         }
 
+        /// <summary>
+        /// The close waits for the step's handler to return, which may itself run inside the
+        /// close box's FormClosing.
+        /// </summary>
         private void controller_OnExitApplication(object sender)
         {
             this.exiting = true;
-            Close();
+            BeginInvoke(new MethodInvoker(Close));
         }
 
         private void MainForm_Shown(object sender, EventArgs e)
