@@ -210,6 +210,7 @@ namespace Belverex.SearchIndexExaminerWizard
 				// Lowering the minimum first lets Size shrink back. Pinning minimum and maximum to
 				// initialHeight blocks vertical resizing while collapsed.
 				this.SuspendLayout();
+				detailsPanel.Controls[0].Dispose();
 				detailsPanel.Controls.Clear();
 				MinimumSize = new Size(MinimumSize.Width, initialHeight);
 				MaximumSize = new Size(MaximumSize.Width, initialHeight);

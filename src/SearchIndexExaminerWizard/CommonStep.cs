@@ -136,8 +136,16 @@ namespace Belverex.SearchIndexExaminerWizard
         protected bool testInputOutputEquality()
         {
             string inputPath = wizardSettings.getTargetDatabasePath();
-            // Exact string comparison of the two paths.
-            if (wizardSettings.OutputFilePath == inputPath)
+            string outputPath = wizardSettings.OutputFilePath;
+            // Compared as full paths regardless of letter case, as the file system finds them. A
+            // path that can't be resolved is compared as written.
+            try
+            {
+                inputPath = Path.GetFullPath(inputPath);
+                outputPath = Path.GetFullPath(outputPath);
+            }
+            catch (System.Exception) { }
+            if (String.Equals(outputPath, inputPath, StringComparison.OrdinalIgnoreCase))
             {
                 string message = StringTable.InputOutputTheSame;
                 MessageBox.Show(message, Engine.ApplicationName, MessageBoxButtons.OK, MessageBoxIcon.Error);

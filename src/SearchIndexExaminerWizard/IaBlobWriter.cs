@@ -47,8 +47,17 @@ namespace Belverex.SearchIndexExaminerWizard
                 // CSV.
                 header.Add("StartOfData");
                 header.Add("LengthOfData");
-                FileStream blobStream = File.Open(basePath + ".dat", FileMode.Create, FileAccess.Write, FileShare.Read);
-                datWriter = new StreamWriter(blobStream, utfEncoding);
+                try
+                {
+                    FileStream blobStream = File.Open(basePath + ".dat", FileMode.Create, FileAccess.Write, FileShare.Read);
+                    datWriter = new StreamWriter(blobStream, utfEncoding);
+                }
+                catch (System.Exception)
+                {
+                    // runSearch calls begin outside its try, so end() would not close the .csv.
+                    csvWriter.Close();
+                    throw;
+                }
             }
             string headerRow = IaCsvWriter.createRowString(header, ',');
             csvWriter.WriteLine(headerRow);

@@ -88,11 +88,12 @@ namespace Belverex.SearchIndexExaminerWizard
         /// <summary>
         /// This changes the current directory for the whole process. It is restored only in
         /// bgWorker_RunWorkerCompleted, so each esentutl child process starts in the recovery
-        /// folder.
+        /// folder. A run started before an earlier one ended keeps the directory saved by it.
         /// </summary>
         public override void startStep()
         {
-            previousWorkingDirectory = Directory.GetCurrentDirectory();
+            if (previousWorkingDirectory == null)
+                previousWorkingDirectory = Directory.GetCurrentDirectory();
             Directory.SetCurrentDirectory(wizardSettings.RecoveryFolder);
 
             bgWorker.RunWorkerAsync(wizardSettings);
@@ -111,7 +112,6 @@ namespace Belverex.SearchIndexExaminerWizard
 
             try
             {
-                string paretnFolder = Path.GetDirectoryName(settings.InputFilePath);
                 string recoveryFolder = settings.RecoveryFolder;
 
                 // result starts out successful, so the first failing stage's result is the one
@@ -121,7 +121,7 @@ namespace Belverex.SearchIndexExaminerWizard
 
                 // The repair runs on the file of the same name inside the recovery folder. For
                 // example, C:\Data\x.edb with recovery folder D:\Rec becomes D:\Rec\x.edb.
-                string mappedInputPath = settings.InputFilePath.Replace(paretnFolder, recoveryFolder);
+                string mappedInputPath = Path.Combine(recoveryFolder, Path.GetFileName(settings.InputFilePath));
                 ProcessResult recoveryResult = recoverDatabase(worker, mappedInputPath);
                 if (result.isSuccessful()) result = recoveryResult;
             }
@@ -145,6 +145,9 @@ namespace Belverex.SearchIndexExaminerWizard
 
         public void bgWorker_ProgressChanged(object sender, ProgressChangedEventArgs e)
         {
+            // A worker left behind by Back or Cancel no longer writes to the log.
+            if (sender != bgWorker)
+                return;
             string progressStr = e.UserState as string;
 
             addToLog(progressStr);
@@ -152,8 +155,14 @@ namespace Belverex.SearchIndexExaminerWizard
 
         public void bgWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            // A worker left behind by Back or Cancel leaves the page and the directory to the
+            // current run.
+            if (sender != bgWorker)
+                return;
+
             // Restored first, so it happens on success, failure and cancellation alike.
             Directory.SetCurrentDirectory(previousWorkingDirectory);
+            previousWorkingDirectory = null;
 
             progressBar.Hide();
             RaiseEnableActionEvent(WizardActions.waNext, true);
@@ -217,39 +226,51 @@ namespace Belverex.SearchIndexExaminerWizard
             info.UseShellExecute = false;
             info.CreateNoWindow = true;
 
-            Process process = new Process();
-            process.StartInfo = info;
-            process.Start();
-
-            string line;
-            while ((line = process.StandardOutput.ReadLine()) != null)
+            using (Process process = new Process())
             {
-                reportProgress(worker, line);
-                syncronize(worker);
+                process.StartInfo = info;
+                process.Start();
+
+                string line;
+                try
+                {
+                    while ((line = process.StandardOutput.ReadLine()) != null)
+                    {
+                        reportProgress(worker, line);
+                        syncronize(worker);
+                    }
+                }
+                catch (StopException)
+                {
+                    // A cancelled run stops the child instead of leaving it working on the copy.
+                    if (!process.HasExited)
+                        process.Kill();
+                    throw;
+                }
+
+                // ReadLine returns null only at end of stream. ExitCode is valid only after the
+                // process has exited.
+                process.WaitForExit();
+
+                ProcessResult result = new ProcessResult();
+                if (process.ExitCode != 0)
+                {
+                    result.Type = ProcessResult.ResultType.rtFail;
+                }
+
+                return result;
             }
-
-            // ReadLine returns null only at end of stream. ExitCode is valid only after the
-            // process has exited.
-            process.WaitForExit();
-
-            ProcessResult result = new ProcessResult();
-            if (process.ExitCode != 0)
-            {
-                result.Type = ProcessResult.ResultType.rtFail;
-            }
-
-            return result;
         }
 
         /// <summary>
-        /// Collects the three-character base names of files named exactly like "abc.log", searching
-        /// all subfolders. "abc00001.log" is skipped. The match is case-sensitive, and the same
-        /// name found in two folders is listed twice.
+        /// Collects the three-character base names of files named exactly like "abc.log" in the
+        /// folder itself, where the replay looks for them. "abc00001.log" is skipped. The match is
+        /// case-sensitive.
         /// </summary>
         private List<string> findLogFiles(string folder)
         {
             List<String> args = new List<String>();
-            string[] files = Directory.GetFiles(folder, "*", System.IO.SearchOption.AllDirectories);
+            string[] files = Directory.GetFiles(folder, "*", System.IO.SearchOption.TopDirectoryOnly);
             foreach (string file in files)
             {
                 string fileName = Path.GetFileName(file);

@@ -153,7 +153,7 @@ namespace Belverex.SearchIndexExaminerWizard
 		private static string trimPath(string path) 
 		{
 			var result = path.Trim();
-			if (result.StartsWith("\"") && result.EndsWith("\"")) 
+			if (result.Length > 1 && result.StartsWith("\"") && result.EndsWith("\"")) 
 			{
 				result = result.Remove(result.Length - 1, 1);
 				result = result.Remove(0, 1);

@@ -206,6 +206,8 @@ namespace Belverex.SearchIndexExaminerWizard
             {
                 // Cleared so an error from an earlier run cannot leak into this one.
                 this.corruptionInfo = null;
+                this.baseVersion = 0;
+                this.jetVersion = 0;
                 this.theEngine.init(this.wizardSettings);
                 this.theEngine.OnUpdateStatistics += new Engine.UpdateStatisticsHandler(theEngine_OnUpdateStatistics);
 

@@ -65,11 +65,12 @@ namespace Belverex.SearchIndexExaminerWizard
                 System.Runtime.Serialization.XmlObjectSerializer formatter = new System.Runtime.Serialization.DataContractSerializer(typeof(WizardSettings));
                 // A missing file, unreadable file or invalid content all end in the catch and
                 // produce default settings.
-                Stream stream = new FileStream(this.settingsFileName, FileMode.Open, FileAccess.Read, FileShare.Read);
-                this.wizardSettings = (WizardSettings)formatter.ReadObject(stream);
+                using (Stream stream = new FileStream(this.settingsFileName, FileMode.Open, FileAccess.Read, FileShare.Read))
+                {
+                    this.wizardSettings = (WizardSettings)formatter.ReadObject(stream);
+                }
                 // The recovery flag is never carried over from a saved session.
                 this.wizardSettings.IsDatabaseRecoveryNeeded = false;
-                stream.Close();
             }
             catch (Exception fne)
             {

@@ -154,7 +154,12 @@ namespace Belverex.SearchIndexExaminerWizard
 				key = view64.OpenSubKey(keyPath);
 
 			if (key != null)
+			{
 				result = (string)key.GetValue(valueName);
+				key.Close();
+			}
+			defaultView.Close();
+			view64.Close();
 
 			return result;
 		}
@@ -262,11 +267,11 @@ namespace Belverex.SearchIndexExaminerWizard
 		public string getTargetDatabasePath()
 		{
 			string pathToSrcDatabase = inputFilePath;
-			if (IsDatabaseRecoveryNeeded)
+			if (IsDatabaseRecoveryNeeded && RecoveryFolder != null)
 			{
 				string dbFilename = System.IO.Path.GetFileName(pathToSrcDatabase);
-				// The recovered copy keeps the source file name, so RecoveryFolder must be set
-				// before this is called with recovery on.
+				// The recovered copy keeps the source file name. Until a recovery folder is
+				// chosen, as when Finish skips the recovery, the input itself is opened.
 				pathToSrcDatabase = System.IO.Path.Combine(RecoveryFolder, dbFilename);
 			}
 			return pathToSrcDatabase;
