@@ -80,10 +80,10 @@ namespace Belverex.Protected
 			byte [] src = System.Text.Encoding.Unicode.GetBytes(message);
 			// The session key is IV plus master key, 16 bytes, new for every message.
 			Rc4 Rc4State = new Rc4(getSessionKey(IV));
-			byte [] decrypted = Rc4State.crypt(src);
+			byte [] encrypted = Rc4State.crypt(src);
 
 			// append encrypted data to the result
-			append(ref output, decrypted);
+			append(ref output, encrypted);
 			// The signature length equals the RSA modulus size, so a reader splits there. For "ab"
 			// it is the signature plus 4 cipher bytes.
 			return Convert.ToBase64String(output);

@@ -185,7 +185,7 @@ namespace Belverex.SearchIndexExaminerWizard
 		private void detailsButton_Click(object sender, EventArgs e)
 		{
 			// An empty panel means collapsed.
-			const int lineHeight = 170;
+			const int detailsHeight = 170;
 			// Expanding adds 170 to the height and allows 300 more, e.g. 200 becomes 370 with a
 			// range of 370 to 670.
 			if (detailsPanel.Controls.Count == 0)
@@ -195,9 +195,9 @@ namespace Belverex.SearchIndexExaminerWizard
 				this.SuspendLayout();
 				// Raising the maximum before setting Size stops the new height from being clamped
 				// by the old maximum.
-				MaximumSize = new Size(MaximumSize.Width, initialHeight + lineHeight + 300);
-				Size = new Size(Size.Width, initialHeight + lineHeight);
-				MinimumSize = new Size(MinimumSize.Width, initialHeight + lineHeight);
+				MaximumSize = new Size(MaximumSize.Width, initialHeight + detailsHeight + 300);
+				Size = new Size(Size.Width, initialHeight + detailsHeight);
+				MinimumSize = new Size(MinimumSize.Width, initialHeight + detailsHeight);
 
 				bd.Dock = DockStyle.Fill;
 				bd.updateContent();

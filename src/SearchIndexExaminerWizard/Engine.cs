@@ -54,7 +54,7 @@ namespace Belverex.SearchIndexExaminerWizard
             /// Uses its own index instance, so it works before init and leaves searchIndex
             /// untouched.
             /// </summary>
-            public bool isDatabaseRecoverNeeded(string fileName)
+            public bool isDatabaseRecoveryNeeded(string fileName)
             {
                 WinSearchIndex index = new WinSearchIndex();
                 bool result = index.isDatabaseRecoveryNeeded(fileName);

@@ -79,7 +79,7 @@ namespace Belverex.SearchIndexExaminerWizard
             if (!this.exiting && e.CloseReason == CloseReason.UserClosing)
             {
                 e.Cancel = true;
-                this.controller.sendCancrlEvent();
+                this.controller.sendCancelEvent();
             }
         }
 

@@ -209,7 +209,7 @@ namespace Belverex.SearchIndexExaminerWizard
         /// The only cancellation checkpoint. Throwing StopException unwinds the nested loops
         /// straight back to bgWorker_DoWork.
         /// </summary>
-        private void syncronize(BackgroundWorker worker)
+        private void synchronize(BackgroundWorker worker)
         {
             if (worker.CancellationPending)
             {
@@ -237,7 +237,7 @@ namespace Belverex.SearchIndexExaminerWizard
                     while ((line = process.StandardOutput.ReadLine()) != null)
                     {
                         reportProgress(worker, line);
-                        syncronize(worker);
+                        synchronize(worker);
                     }
                 }
                 catch (StopException)
@@ -282,7 +282,7 @@ namespace Belverex.SearchIndexExaminerWizard
 
         private ProcessResult restoreCommitsFromLogs(BackgroundWorker worker, string folder)
         {
-            syncronize(worker);
+            synchronize(worker);
 
             ProcessResult result = new ProcessResult();
             IEnumerable<string> logList = findLogFiles(folder);
@@ -296,11 +296,11 @@ namespace Belverex.SearchIndexExaminerWizard
                 string argumentsStr = String.Format("/r /a /o {0} /l\"{1}\" /d\"{1}\"", logPrefix, folder);
                 reportProgress(worker, String.Format(StringTable.RecoveryProgressStepExecuteCommandLogMessage, strCommandName, argumentsStr));
 
-                ProcessResult ercodeForTheStep = executeCommand(worker, strCommandName, argumentsStr);
-                if (!ercodeForTheStep.isSuccessful())
-                    result = ercodeForTheStep;
+                ProcessResult stepResult = executeCommand(worker, strCommandName, argumentsStr);
+                if (!stepResult.isSuccessful())
+                    result = stepResult;
 
-                syncronize(worker);
+                synchronize(worker);
             }
 
             return result;
@@ -308,7 +308,7 @@ namespace Belverex.SearchIndexExaminerWizard
 
         private ProcessResult recoverDatabase(BackgroundWorker worker, string databasePath)
         {
-            syncronize(worker);
+            synchronize(worker);
 
             // Quoted so a path with spaces reaches esentutl as one argument.
             string argumentsStr = String.Format("/p /o \"{0}\"", databasePath);

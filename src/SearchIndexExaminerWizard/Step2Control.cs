@@ -167,7 +167,7 @@ namespace Belverex.SearchIndexExaminerWizard
 			if (File.Exists(path))
             {
                 Engine engine = new Engine();
-                wizardSettings.IsDatabaseRecoveryNeeded = engine.isDatabaseRecoverNeeded(path);
+                wizardSettings.IsDatabaseRecoveryNeeded = engine.isDatabaseRecoveryNeeded(path);
 
                 RaiseEnableActionEvent(WizardActions.waNext, true);
                 RaiseEnableActionEvent(WizardActions.waFinish, true);

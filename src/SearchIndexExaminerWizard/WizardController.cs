@@ -133,7 +133,7 @@ namespace Belverex.SearchIndexExaminerWizard
             this.steps[this.currentStepIndex].WizardActionOccurred(action);
         }
 
-        public void sendCancrlEvent()
+        public void sendCancelEvent()
         {
             this.steps[this.currentStepIndex].WizardActionOccurred(WizardActions.waCancel);
         }

@@ -57,8 +57,8 @@ namespace Belverex.SearchIndexExaminer.Tests
             string folder = BehindTheCheck.newFolder();
             BehindTheCheck.pass();
 
-            Assert.True(new Engine().isDatabaseRecoverNeeded(BehindTheCheck.database(Path.Combine(folder, "dirty.edb"), "Dirty Shutdown", columns)));
-            Assert.False(new Engine().isDatabaseRecoverNeeded(BehindTheCheck.database(Path.Combine(folder, "clean.edb"), "Clean Shutdown", columns)));
+            Assert.True(new Engine().isDatabaseRecoveryNeeded(BehindTheCheck.database(Path.Combine(folder, "dirty.edb"), "Dirty Shutdown", columns)));
+            Assert.False(new Engine().isDatabaseRecoveryNeeded(BehindTheCheck.database(Path.Combine(folder, "clean.edb"), "Clean Shutdown", columns)));
         }
 
         [Fact]
