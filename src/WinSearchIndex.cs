@@ -59,8 +59,7 @@ namespace Belverex
 		public new bool isDatabaseRecoveryNeeded(string fileName)
 		{
 			// Requires a successful initialize first, since encoder stays null until then.
-			bool successful = base.isDatabaseRecoveryNeeded(encoder.encode(fileName));
-			return successful;
+			return base.isDatabaseRecoveryNeeded(encoder.encode(fileName));
 		}
 		public new void open(string fileName)
 		{

@@ -57,9 +57,7 @@ namespace Belverex.SearchIndexExaminerWizard
             public bool isDatabaseRecoveryNeeded(string fileName)
             {
                 WinSearchIndex index = new WinSearchIndex();
-                bool result = index.isDatabaseRecoveryNeeded(fileName);
-
-                return result;
+                return index.isDatabaseRecoveryNeeded(fileName);
             }
 
             /// <summary>
@@ -131,7 +129,7 @@ namespace Belverex.SearchIndexExaminerWizard
                         totalItems++;
                         // Fraction done. An empty index counts as complete, which also keeps the
                         // division below finite.
-                        double currentValue = searchIndex.RowsCount == 0 ? 1 : ((double)totalItems / (double)searchIndex.RowsCount);
+                        double currentValue = searchIndex.RowsCount == 0 ? 1 : ((double)totalItems / searchIndex.RowsCount);
                         if (totalItems % 200 == 0)
                         {
                             TimeSpan passedTime = DateTime.Now - start;

@@ -148,9 +148,7 @@ namespace Belverex.SearchIndexExaminerWizard
             // A worker left behind by Back or Cancel no longer writes to the log.
             if (sender != bgWorker)
                 return;
-            string progressStr = e.UserState as string;
-
-            addToLog(progressStr);
+            addToLog(e.UserState as string);
         }
 
         public void bgWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
@@ -314,8 +312,7 @@ namespace Belverex.SearchIndexExaminerWizard
             string argumentsStr = String.Format("/p /o \"{0}\"", databasePath);
             reportProgress(worker, String.Format(StringTable.RecoveryProgressStepExecuteCommandLogMessage, strCommandName, argumentsStr));
 
-            ProcessResult result = executeCommand(worker, strCommandName, argumentsStr);
-            return result;
+            return executeCommand(worker, strCommandName, argumentsStr);
         }
 
         protected override void Dispose(bool disposing)

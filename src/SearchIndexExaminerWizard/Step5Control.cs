@@ -93,7 +93,7 @@ namespace Belverex.SearchIndexExaminerWizard
                 // association is silently ignored.
                 System.Diagnostics.Process.Start(wizardSettings.OutputFilePath);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
             }
         }
@@ -105,7 +105,7 @@ namespace Belverex.SearchIndexExaminerWizard
                 // Opens the purchase link with the system handler; any failure is ignored.
                 System.Diagnostics.Process.Start(StringTable.PurchaseFullVersionLink);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
             }
         }

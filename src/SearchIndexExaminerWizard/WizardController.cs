@@ -72,7 +72,7 @@ namespace Belverex.SearchIndexExaminerWizard
                 // The recovery flag is never carried over from a saved session.
                 this.wizardSettings.IsDatabaseRecoveryNeeded = false;
             }
-            catch (Exception fne)
+            catch (Exception)
             {
                 this.wizardSettings = new WizardSettings();
                 this.wizardSettings.setDefaultFilenames();

@@ -21,8 +21,8 @@ namespace Belverex.SearchIndexExaminerWizard
 		/// Until setDefaultFilenames runs, both paths hold only the bare example file names from
 		/// the string table, not full paths.
 		/// </summary>
-		private string inputFilePath    = (string)Resources.StringTable.exampleEdbFile,
-		               outputFilePath   = (string)Resources.StringTable.exampleCsvFile;
+		private string inputFilePath    = Resources.StringTable.exampleEdbFile,
+		               outputFilePath   = Resources.StringTable.exampleCsvFile;
 		/// <summary>
 		/// One-based, matching the save dialog's FilterIndex; createAssociatedWriter maps 1 to CSV,
 		/// 2 to raw blob and 3 to XML.
@@ -76,7 +76,7 @@ namespace Belverex.SearchIndexExaminerWizard
 		static private string getExampleSourceFile()
 		{
 			string appPath = Application.StartupPath;
-			string edbFile = (string)Resources.StringTable.exampleEdbFile;
+			string edbFile = Resources.StringTable.exampleEdbFile;
 			return appPath + '\\' + edbFile;
 		}
 
@@ -179,7 +179,7 @@ namespace Belverex.SearchIndexExaminerWizard
 				targetPath = System.IO.Path.GetDirectoryName(exeFileName);
 			}
 
-			string csvFile = (string)Resources.StringTable.exampleCsvFile;
+			string csvFile = Resources.StringTable.exampleCsvFile;
 			// Example: input C:\Data\Windows.edb gives Windows.csv in the target folder.
 			if (srcFilename != String.Empty)
 			{
