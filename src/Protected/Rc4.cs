@@ -55,7 +55,7 @@ namespace Belverex.Protected
 			int j = 0;
 
 			// Key scheduling cycles through the key bytes. An empty key makes key[0] throw.
-			for (x = 0; x < 256; x++)
+			for (x = 0; x < numRc4StateSize; x++)
 			{
 				if (j >= keyLength)
 					j -= keyLength;
